@@ -186,6 +186,7 @@ namespace LinkPix
 
         public void SaveImage()
         {
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, k_screenshotFilePath), m_gridTexture.EncodeToPNG());
         }
 
     }

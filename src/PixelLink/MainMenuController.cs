@@ -225,6 +225,7 @@ namespace PixelLink
 
             // The view starts with audio shown as on, so it is flipped once when SFX is already
             // muted to keep the label in step with the stored setting.
+            m_mainMenuView.Initialise();
             if (m_audioService.SFXMuted)
             {
                 m_mainMenuView.SwitchAudio();
@@ -247,7 +248,7 @@ namespace PixelLink
                     // or not, shows a message; the bank text is refreshed afterwards in case
                     // credits were added.
                     var popup = m_popupService.QueuePopup(PopupIdentifiers.k_popupGameQuestion,true);
-                    if (status == PurchaseStatus.Success)
+                    if (status == PurchaseStatus.Successful)
                     {
                         popup.SetLocalisedHeaderText("IAPSuccessHeader");
                         popup.SetLocalisedBodyText("IAPSuccessBody");

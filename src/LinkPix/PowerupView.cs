@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace LinkPix
+{
+    public sealed class PowerupView : MonoBehaviour
+    {
+        [SerializeField] public Animator m_animator = null;
+    }
+}

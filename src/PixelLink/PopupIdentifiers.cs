@@ -1,0 +1,7 @@
+namespace PixelLink
+{
+    public static class PopupIdentifiers
+    {
+        public const string k_popupGameQuestion = "PopupGameQuestion";
+    }
+}

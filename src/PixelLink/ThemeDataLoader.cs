@@ -1,0 +1,11 @@
+using CoreFramework;
+
+namespace PixelLink
+{
+    public sealed class ThemeDataLoader : MetadataLoader<ThemeData>
+    {
+        public ThemeDataLoader() : base("Metadata/Themes")
+        {
+        }
+    }
+}
