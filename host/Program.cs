@@ -78,8 +78,7 @@ namespace Host
             }
             var parameters = method.GetParameters();
             var args = parameters.Select((p, i) => Parse(p.ParameterType, words.Skip(i + 1).ToArray())).ToArray();
-            method.Invoke(target, args);
-            Engine.Frame(k_frameTime);
+            Engine.Frame(k_frameTime, () => method.Invoke(target, args));
         }
 
         public static void Wait(float seconds)

@@ -251,11 +251,12 @@ namespace UnityEngine
             DG.Tweening.DOTween.s_tweens.Clear();
         }
 
-        /// <summary>One frame of dt seconds.</summary>
-        public static void Frame(float dt)
+        /// <summary>One frame of dt seconds; input, such as a tap, is handled first.</summary>
+        public static void Frame(float dt, Action input = null)
         {
             s_frame++;
             Time.deltaTime = dt;
+            input?.Invoke();
             var behaviours = new List<MonoBehaviour>();
             foreach (var root in s_roots.ToArray()) CollectActive(root, behaviours);
             foreach (var behaviour in behaviours.Where(b => b != null && !b.m_started))
@@ -329,7 +330,7 @@ namespace UnityEngine
                 var list = new List<FieldInfo>();
                 for (var t = type; t != typeof(Component); t = t.BaseType)
                 {
-                    list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    list.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))));
                 }
                 s_fields[type] = fields = list.ToArray();

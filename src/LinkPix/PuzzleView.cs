@@ -62,6 +62,7 @@ namespace LinkPix
             m_adShowingText.gameObject.SafeSetActive(false);
             m_hintOverlay.SafeSetActive(false);
             m_tutorialHolder.SafeSetActive(false);
+            m_tutorialButton.SafeSetActive(false);
             m_puzzleCompleteCeremony.SafeSetActive(false);
             m_puzzleCompletePanel.SafeSetActive(false);
             m_bestTimeBadge.SafeSetActive(false);
