@@ -101,7 +101,7 @@ namespace Host
             if (!gameObject.activeSelf) return;
             path += (path.Length > 0 ? "/" : string.Empty) + gameObject.name;
             var text = gameObject.GetComponent<TextMeshProUGUI>();
-            if (text != null && text.enabled && text.text.Length > 0) screen.AppendLine(path + ": " + text.text.Replace("\n", " "));
+            if (text != null && text.enabled && text.text.Length > 0) screen.AppendLine(path + ": " + text.text);
             for (int i = 0; i < gameObject.transform.childCount; i++) Print(gameObject.transform.GetChild(i).gameObject, path, screen);
         }
 

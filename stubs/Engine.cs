@@ -97,7 +97,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() where T : class => gameObject.GetComponentInChildren<T>();
     }
 
@@ -259,12 +258,12 @@ namespace UnityEngine
             input?.Invoke();
             var behaviours = new List<MonoBehaviour>();
             foreach (var root in s_roots.ToArray()) CollectActive(root, behaviours);
-            foreach (var behaviour in behaviours.Where(b => b != null && !b.m_started))
+            foreach (var behaviour in behaviours.Where(b => b != null && b.enabled && !b.m_started))
             {
                 behaviour.m_started = true;
                 Call(behaviour, "Start");
             }
-            foreach (var behaviour in behaviours.Where(b => b != null && b.gameObject.activeInHierarchy)) Call(behaviour, "Update");
+            foreach (var behaviour in behaviours.Where(b => b != null && b.enabled && b.gameObject.activeInHierarchy)) Call(behaviour, "Update");
 
             var ended = s_clips.Where(c => c.frame < s_frame).ToList();
             s_clips.RemoveAll(c => c.frame < s_frame);

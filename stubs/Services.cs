@@ -38,7 +38,7 @@ namespace CoreFramework
             foreach (var line in file.text.Split('\n').Where(l => l.Contains('=')))
             {
                 int split = line.IndexOf('=');
-                m_texts[line.Substring(0, split).Trim()] = line.Substring(split + 1).TrimEnd('\r').Replace("\\n", "\n");
+                m_texts[line.Substring(0, split).Trim()] = line.Substring(split + 1).TrimEnd('\r');
             }
         }
     }
@@ -93,7 +93,7 @@ namespace CoreFramework
 
         public void SetLocalisedBodyText(string key) => m_bodyText.text = GlobalDirector.Service<LocalisationService>().GetGameText(key);
 
-        public void Close()
+        protected void Close()
         {
             Destroy(gameObject);
             OnClosed.SafeInvoke(this);

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGBA32 }
 
-    public enum FilterMode { Point, Bilinear }
+    public enum FilterMode { Point }
 
     public sealed class Sprite : Object
     {
