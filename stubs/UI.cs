@@ -53,6 +53,16 @@ namespace UnityEngine.UI
         /// <summary>Raised with the content's new position.</summary>
         public UnityEvent<Vector2> onValueChanged = new UnityEvent<Vector2>();
 
+        /// <summary>
+        /// Unity raises the change on the first frame too, its previous bounds being empty. Start
+        /// runs after the scene's director, a parent, has started (hierarchy order), and is not
+        /// hidden by a subclass's own Update.
+        /// </summary>
+        private void Start()
+        {
+            onValueChanged.Invoke(content.localPosition);
+        }
+
         public void OnDrag(PointerEventData eventData)
         {
             content.localPosition = content.localPosition + eventData.delta;

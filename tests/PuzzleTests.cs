@@ -53,7 +53,6 @@ namespace Tests
             Assert.Equal(new Color(0.91f, 0.79f, 0.6f), background.GetPixel(0, 0));
             Assert.Equal(0f, background.GetPixel(5 * 204 + 1, 0).a);
             Assert.True(Cell(game, 0).activeSelf);
-            Assert.False(Cell(game, 3).activeSelf);
 
             var view = game.Find<PuzzleView>();
             Assert.Equal("Tutorial_Drag", view.m_tutorialAnimator.currentState);
@@ -72,6 +71,7 @@ namespace Tests
         public void DrawingLinksCompletesWarnsDropsAndRemoves()
         {
             using var game = Garden1();
+            Assert.True(Cell(game, 5).activeSelf);
             var warning = Game.Field<Animator>(game.Find<PuzzleView>(), "m_linkInfoAnimator");
             string screen = game.Run("CellView#1.OnPointerDown", "CellView#2.OnPointerEnter", "CellView#6.OnPointerEnter", "CellView#5.OnPointerEnter", "CellView#9.OnPointerEnter");
             Assert.Contains("m_linkInfoText: 5", screen);
@@ -82,6 +82,8 @@ namespace Tests
 
             game.Draw(4, 5, 9);
             Assert.Contains("\"Links\":[[4,5,9]]", game.Save(k_garden1Save));
+            game.Run("wait 0.1");
+            Assert.True(Game.Field<GameObject>(Cell(game, 5).GetComponent<CellView>(), "m_selector") == null);
             Assert.True(File.Exists(Path.Combine(game.m_dataPath, "PixelLinkPuzzleProgress.png")));
             Assert.Equal(k_pink, Painted(game, 1, 2));
 
