@@ -201,13 +201,27 @@ namespace Tests
         [Fact]
         public void BestTimeIsOnlyAFasterOne()
         {
-            using var game = new Game();
-            var progress = GlobalDirector.Service<GameProgressService>();
-            Assert.True(progress.HasNewBestTime("Garden", 0, 40));
-            progress.SetPuzzleCompleteTime("Garden", 0, 30);
-            Assert.False(progress.HasNewBestTime("Garden", 0, 30));
-            Assert.True(progress.HasNewBestTime("Garden", 0, 29));
-            Assert.True(progress.HasNewBestTime("Garden", 1, 99));
+            using var game = Garden1();
+            // Plays garden_1 after waiting, quits through the ceremony and opens it again.
+            string Play(int wait, out string reopened)
+            {
+                game.Run($"wait {wait}");
+                foreach (var link in k_garden1Solution) game.Draw(link);
+                string ceremony = game.Run("wait 3.5");
+                Assert.Contains("Puzzle0: Puzzle 1 - complete", game.Run("AnimatedButtonView.OnPressed", "wait 0.1", "PuzzleView.OnStickerDismissPressed", "wait 0.1", "AnimatedButtonView.OnPressed", "wait 0.3"));
+                reopened = game.Run("ThemeView.OnPuzzlePressed 0", "wait 0.3");
+                return ceremony;
+            }
+
+            Assert.Contains("m_bestTimeBadge", Play(3, out string screen));
+            Assert.Contains("\"BestTimes\":{\"Garden/0\":5}", game.Save("GameProgress.json"));
+            Assert.Contains("m_timerText: 0:00", screen);
+            Assert.NotEqual(k_pink, Painted(game, 1, 2));
+
+            Assert.Contains("m_bestTimeBadge", Play(0, out _));
+            Assert.Contains("\"BestTimes\":{\"Garden/0\":2}", game.Save("GameProgress.json"));
+            Assert.DoesNotContain("m_bestTimeBadge", Play(1, out _));
+            Assert.Contains("\"BestTimes\":{\"Garden/0\":2}", game.Save("GameProgress.json"));
         }
 
         [Fact]

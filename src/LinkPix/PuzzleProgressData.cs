@@ -65,6 +65,14 @@ namespace LinkPix
             m_links = JsonWrapper.AsListOfSerializables<PuzzleProgressLinkData>(JsonWrapper.GetValue(container, k_keyLinks));
             m_playTime = JsonWrapper.AsFloat(JsonWrapper.GetValue(container, k_keyTime));
             m_complete = JsonWrapper.AsBool(JsonWrapper.GetValue(container, k_keyComplete));
+
+            // A completed puzzle is played again from the start, so a faster time can beat its best.
+            if (m_complete)
+            {
+                m_links.Clear();
+                m_playTime = 0f;
+                m_complete = false;
+            }
         }
     }
 }
