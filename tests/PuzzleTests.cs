@@ -49,6 +49,10 @@ namespace Tests
             Assert.Contains("m_timerText: 1:06", game.Run("wait 1"));
 
             Assert.Equal(5 * 12, game.Find<DrawableGridView>().GetComponentInChildren<Image>().sprite.texture.width);
+            var grid = game.Find<DrawableGridView>();
+            grid.Initialise(new PuzzleData { m_width = 13, m_height = 13 });
+            grid.SetGridCellColour();
+            Assert.Equal(new Color(1f, 0f, 0f), grid.GetComponentInChildren<Image>().sprite.texture.GetPixel(12, 12));
             var background = game.Find<DynamicBackgroundView>().m_image.sprite.texture;
             Assert.Equal(new Color(0.91f, 0.79f, 0.6f), background.GetPixel(0, 0));
             Assert.Equal(0f, background.GetPixel(5 * 204 + 1, 0).a);

@@ -103,7 +103,7 @@ namespace LinkPix
 
         public void SetGridCellColour()
         {
-            var selectedColours = new Color[144];
+            var selectedColours = new Color[m_size * m_size];
             for (int i = 0; i < selectedColours.Length; i++)
             {
                 selectedColours[i] = new Color(1.0f, 0f, 0f, 1f);
