@@ -78,6 +78,7 @@ namespace LinkPix
             m_colourIsDark = false;
             m_isCompleted = false;
             m_selectorSpriteIndex = 0;
+            m_linkImage = null;
 
             gameObject.SafeSetActive(false);
 
@@ -197,6 +198,7 @@ namespace LinkPix
             if( m_selector != null)
             {
                 Destroy(m_selector);
+                m_selector = null;
             }
 
             if( m_isCompleted)
@@ -445,6 +447,7 @@ namespace LinkPix
             if( m_selector != null)
             {
                 Destroy(m_selector);
+                m_selector = null;
             }
 
             if(m_completed != null)
