@@ -61,7 +61,7 @@ namespace LinkPix
                 backgroundTransparent[i] = k_backgroundTransparent;
             }
 
-            // The default format has mipmaps, and Apply(false) leaves them as they were. The
+            // The default format has mipmaps, so Apply(true) rebuilds them from the pixels. The
             // sprite pivot is at the bottom-left with 1 pixel per unit.
             var texture = new Texture2D((int)1024, (int)1024);
             texture.SetPixels( backgroundTransparent);
@@ -88,7 +88,7 @@ namespace LinkPix
                 }
             }
 
-            texture.Apply(false);
+            texture.Apply(true);
 
 
 
