@@ -388,7 +388,7 @@ namespace LinkPix
             var parent = m_parentTransform;
 
             // For example, a parent at x 0 with scale 2, a cell at local x 300 and board x 0 gives
-            // 600. That is beyond 604? No, 600 is under 540+64=604, so the cell stays visible.
+            // 600, which is under 540+64=604, so the cell stays visible.
             var posX = parent.localPosition.x + (m_rectTransform.localPosition.x - m_visibleBoardSize.x) * parent.localScale.x;
             if ( posX > 540 + k_visibilitySize || posX < -540 - k_visibilitySize)
             {
