@@ -122,8 +122,6 @@ namespace LinkPix
                 selectedColours[i] = selectedColour;
             }
 
-            int maxSize = (int)m_gridSize.y;
-
             int posX = (int)gridPos.x * k_cellSize;
             // Uses the same row flip as Initialise. For example, with a height of 20 and grid y 0,
             // posY is 240-0-12 = 228.

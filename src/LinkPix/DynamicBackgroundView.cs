@@ -63,7 +63,7 @@ namespace LinkPix
 
             // The default format has mipmaps, so Apply(true) rebuilds them from the pixels. The
             // sprite pivot is at the bottom-left with 1 pixel per unit.
-            var texture = new Texture2D((int)1024, (int)1024);
+            var texture = new Texture2D(1024, 1024);
             texture.SetPixels( backgroundTransparent);
 
             int xCell = (int)m_gridOffset.x / cellSize;
