@@ -43,22 +43,19 @@ namespace LinkPix
 
             m_size = Mathf.Max(m_width, m_height);
 
-            var cellSizeWidth = k_cellSize;
-            var cellSizeHeight = k_cellSize;
-
             // Square texture. For example, a 30x20 puzzle gives 30*12 = 360 pixels per side.
-            m_gridSize = new Vector2(m_size * cellSizeWidth, m_size * cellSizeWidth);
+            m_gridSize = new Vector2(m_size * k_cellSize, m_size * k_cellSize);
 
-            m_gridOffset.x = m_gridSize.x / 2f - (m_gridSize.x - m_width * cellSizeWidth) / 2f;
-            m_gridOffset.y = m_gridSize.y / 2f + (m_gridSize.y - m_height * cellSizeHeight) / 2f;
+            m_gridOffset.x = m_gridSize.x / 2f - (m_gridSize.x - m_width * k_cellSize) / 2f;
+            m_gridOffset.y = m_gridSize.y / 2f + (m_gridSize.y - m_height * k_cellSize) / 2f;
 
-            m_backgroundColours =  new Color[cellSizeHeight * cellSizeWidth];
+            m_backgroundColours =  new Color[k_cellSize * k_cellSize];
             for (int i = 0; i < m_backgroundColours.Length; i++)
             {
                 m_backgroundColours[i] = k_backgroundColour;
             }
 
-            m_backgroundColours2 = new Color[cellSizeHeight * cellSizeWidth];
+            m_backgroundColours2 = new Color[k_cellSize * k_cellSize];
             for (int i = 0; i < m_backgroundColours2.Length; i++)
             {
                 m_backgroundColours2[i] = k_backgroundColour2;
@@ -87,11 +84,11 @@ namespace LinkPix
                         // Row 0 is drawn at the top. Texture y runs upward, so rows are flipped
                         // within m_height*12, and the empty band of a wide puzzle ends up at the
                         // texture top.
-                        m_gridTexture.SetPixels(x * cellSizeHeight, (m_height* cellSizeHeight) - cellSizeHeight - (y * cellSizeHeight), cellSizeHeight, cellSizeWidth, m_backgroundColours2);
+                        m_gridTexture.SetPixels(x * k_cellSize, (m_height* k_cellSize) - k_cellSize - (y * k_cellSize), k_cellSize, k_cellSize, m_backgroundColours2);
                     }
                     else
                     {
-                        m_gridTexture.SetPixels(x * cellSizeHeight, (m_height * cellSizeHeight) - cellSizeHeight - (y * cellSizeHeight), cellSizeHeight, cellSizeWidth, m_backgroundColours);
+                        m_gridTexture.SetPixels(x * k_cellSize, (m_height * k_cellSize) - k_cellSize - (y * k_cellSize), k_cellSize, k_cellSize, m_backgroundColours);
                     }
                 }
             }
