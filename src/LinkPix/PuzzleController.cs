@@ -704,11 +704,11 @@ namespace LinkPix
                 m_puzzleView.m_puzzleScrollRect.content.transform.localPosition = Vector2.zero;
                 m_puzzleView.m_puzzleScrollRect.content.transform.localScale = new Vector3(1, 1, 1);
 
-                int numCompletedLinks = m_progressData.CountCompletedCells();
+                int numCompletedCells = m_progressData.CountCompletedCells();
 
-                int num = m_puzzleData.m_width * m_puzzleData.m_height;
+                int numCells = m_puzzleData.m_width * m_puzzleData.m_height;
 
-                float percentComplete = (float)numCompletedLinks / (float)num;
+                float percentComplete = (float)numCompletedCells / numCells;
 
                 // Unused cells are highlighted only when fully zoomed out with more than 90% of
                 // cells complete. A 10x10 grid needs 91 completed cells.
