@@ -157,21 +157,21 @@ namespace LinkPix
         /// </summary>
         public Vector2 GetOffset()
         {
-            float cellSize = 0.0f;
+            float cellOffset = 0.0f;
             Vector2 offset = new Vector2();
 
             var minSize = Mathf.Min(m_width, m_height);
             if(minSize!=m_size)
             {
-                cellSize = (m_size - minSize) / 2.0f;
+                cellOffset = (m_size - minSize) / 2.0f;
 
                 if(minSize == m_width)
                 {
-                    offset.x = (1024f / m_size) * cellSize;
+                    offset.x = (1024f / m_size) * cellOffset;
                 }
                 else
                 {
-                    offset.y = -(1024f / m_size) * cellSize;
+                    offset.y = -(1024f / m_size) * cellOffset;
                 }
             }
 
