@@ -131,9 +131,9 @@ namespace PixelLink
                         // The button prefab is instantiated under the theme's id and then
                         // reparented into the holder by AddThemeButton, so sibling order follows
                         // the outer loop's index order.
-                        GameObject prefab = ResourceUtils.LoadAndInstantiateGameObject(k_themeButtonPrefab, theme.m_id);
+                        GameObject buttonObject = ResourceUtils.LoadAndInstantiateGameObject(k_themeButtonPrefab, theme.m_id);
                         
-                        ThemeButtonView btnView = prefab.GetComponent<ThemeButtonView>();
+                        ThemeButtonView btnView = buttonObject.GetComponent<ThemeButtonView>();
                         btnView.m_background.color = theme.m_themeButtonColour;
                         btnView.m_themeData = theme;
                         btnView.m_themeName.text = m_localisationService.GetGameText(string.Format(k_themeNameFormat, theme.m_themeName));
